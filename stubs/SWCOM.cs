@@ -210,8 +210,8 @@ namespace SWCOM
         }
         //************************************************************************
         /// <summary>
-        /// Carries out one order; returns an Exception only where the link fails, which the
-        /// stand-in's never does.
+        /// Carries out one order; returns an Exception only where the link fails, which never
+        /// happens in the stand-in.
         /// </summary>
         public Exception DoAuftrag( SysAuftrag Auftrag, out float Prozent, out bool fertig )
         {
