@@ -274,6 +274,10 @@ namespace MimeRex
         //************************************************************************
         private void cbUpdateStarten_Executed(object sender, ExecutedRoutedEventArgs e)
         {
+            // A run may have ended only a moment before, ahead of the idle tick, so the error
+            // flag and the stopwatch are cleared here.
+            UpdateError = false;
+            ST.Reset();
             // Handle identifies the transfer for FTP_GetProgress. Timer start and state change
             // both run on the UI thread, so no tick can run between them.
             SWC.FTP_StartFirmwareUpdate(GR.BK.ID, GR.ID, UpdateFilename, out Handle);
