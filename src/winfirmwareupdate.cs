@@ -86,7 +86,7 @@ namespace MimeRex
         private void FU_Timer_Tick(object sender, EventArgs e)
         {
             float Prozent;
-            bool b;
+            bool Fertig;
             switch (UpdateState)
             {
                 case UpdateState.Wartet_Fertig:
@@ -136,16 +136,16 @@ namespace MimeRex
                 //-------------------------------
                 case UpdateState.NeustartAusgelöst:
                     // This loop runs on the UI thread and blocks it for up to about 2 s. It
-                    // repeats the order until DoAuftrag reports completion through b.
+                    // repeats the order until DoAuftrag reports completion through Fertig.
                     Stopwatch SW = Stopwatch.StartNew();
                     Exception E;
                     do
                     {
                         
-                        E = SWC.DoAuftrag(SA_Reset, out Prozent, out b);
+                        E = SWC.DoAuftrag(SA_Reset, out Prozent, out Fertig);
 
                         Thread.Sleep(5);
-                    } while (!b && SW.ElapsedMilliseconds < 2000);
+                    } while (!Fertig && SW.ElapsedMilliseconds < 2000);
 
                     System.Diagnostics.Debug.WriteLineIf(TS.TraceInfo, string.Format(">>>>NEUSTART AUSGELÖST! Status = {0}", SA_Reset.Status));
 
@@ -175,7 +175,7 @@ namespace MimeRex
                     // of a 60000 ms limit gives 50.
                     pbFortschritt.Value = ((double)ST.ElapsedMilliseconds / (double)RestartTimeoutInMs) * 100d;
 
-                    E = SWC.DoAuftrag(SA_Version, out Prozent, out b);
+                    E = SWC.DoAuftrag(SA_Version, out Prozent, out Fertig);
 
                     System.Diagnostics.Debug.WriteLineIf(TS.TraceInfo, string.Format(">>>>WARTEN BIS GERÄT OFFLINE! Status = {0}", SA_Version.Status));
 
@@ -189,7 +189,7 @@ namespace MimeRex
 
                     pbFortschritt.Value = ((double)ST.ElapsedMilliseconds / (double)RestartTimeoutInMs) * 100d;
 
-                    E = SWC.DoAuftrag(SA_Version, out Prozent, out b);
+                    E = SWC.DoAuftrag(SA_Version, out Prozent, out Fertig);
 
                     System.Diagnostics.Debug.WriteLineIf(TS.TraceInfo, string.Format(">>>>WARTEN BIS GERÄT WIEDER ONLINE! Status = {0}", SA_Version.Status));
 
