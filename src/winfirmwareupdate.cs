@@ -102,7 +102,7 @@ namespace MimeRex
                     AuftragsStatus AS = SWC.FTP_GetProgress(Handle, out Prozent, false);
                     if (AS == AuftragsStatus.InBearbeitung)
                     {
-                        pbFortschritt.Value = (double)Prozent;
+                        pbFortschritt.Value = Prozent;
                     }
                     else if (AS == AuftragsStatus.Quittiert || (int)AS < 0)
                     {
